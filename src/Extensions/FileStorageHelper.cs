@@ -42,7 +42,7 @@ public static class FileStorageHelper
         float size = @this;
         int order = 0;
         // Divides by 1024 per step, so 1536 becomes 1.5 KB and 1048576 becomes 1 MB.
-        while (size >= 1024 && order < 5)
+        while (size >= 1024 && order < SizeSuffixes.Length - 1)
         {
             size /= 1024;
             order++;

@@ -37,6 +37,7 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Handlers
         IRequestHandler<DeleteAnswerCommand, IResult>,
         IRequestHandler<SubmitReportCommand, IResult<Guid>>,
         IRequestHandler<UnSubmitReportCommand, IResult<Guid>>,
+        IRequestHandler<CloseReportCommand, IResult<Guid>>,
         IRequestHandler<ReviewQuestionCommand, IResult<ReviewRowResponse>>
     {
         private readonly HttpClient _httpClient;

@@ -22,6 +22,7 @@ internal class ReportCommandHandler :
     IRequestHandler<CreateReportFromFormCommand, IResult<Guid>>,
     IRequestHandler<SetDueDateCommand, IResult<Guid>>,
     IRequestHandler<SetFormCommand, IResult<Guid>>,
+    IRequestHandler<SetOptionsCommand, IResult<Guid>>,
     IRequestHandler<GiveAccessToPersonCommand, IResult<AccessResponseItem>>,
     IRequestHandler<GiveAccessToRoleCommand, IResult<AccessResponseItem>>,
     IRequestHandler<RevokeAccessFromPersonCommand, IResult<Guid>>,
@@ -95,6 +96,13 @@ internal class ReportCommandHandler :
     }
 
     public async Task<IResult<Guid>> Handle(SetFormCommand request, CancellationToken cancellationToken)
+    {
+        var route = AdministrationEndpoint.Reports.GetRoute(request);
+        var response = await _httpClient.PutAsJsonAsync(route, request, _options, cancellationToken);
+        return await response.ToResult<Guid>(_options);
+    }
+
+    public async Task<IResult<Guid>> Handle(SetOptionsCommand request, CancellationToken cancellationToken)
     {
         var route = AdministrationEndpoint.Reports.GetRoute(request);
         var response = await _httpClient.PutAsJsonAsync(route, request, _options, cancellationToken);
