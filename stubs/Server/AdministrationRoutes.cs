@@ -34,6 +34,10 @@ public static class AdministrationRoutes
         HttpResult With(Store store, Guid id, Func<Report, HttpResult> action) =>
             store.Reports.FirstOrDefault(r => r.Id == id) is { } report ? action(report) : Api.Fail("Report not found.");
 
+        ReportModels.AccessResponseItem ToAccess(Grant g) => new(g.PersonId, g.Role, g.Access);
+
+        ReportModels.DataShareResponseItem ToShare(DataShare s) => new(s.Id, s.Recipient);
+
         group.MapPost("create", (CreateReportFromSnapshotCommand c, Store store) => store.FindSnapshot(c.TemplateId, c.Version) is { } snapshot
             ? Create(store, c.Title, c.MatchId, snapshot.Questions)
             : Api.Fail("Snapshot not found."));
@@ -59,7 +63,7 @@ public static class AdministrationRoutes
             return Api.Ok(r.Id);
         }));
         MapSharing(group, (store, id) => store.Reports.FirstOrDefault(r => r.Id == id), "Report not found.",
-            g => new ReportModels.AccessResponseItem(g.PersonId, g.Role, g.Access), s => new ReportModels.DataShareResponseItem(s.Id, s.Recipient));
+            ToAccess, ToShare);
         group.MapPost("{id:guid}/publish", (Guid id, Store store) => With(store, id, r =>
         {
             if (r.State != ReportState.Draft)
@@ -78,8 +82,7 @@ public static class AdministrationRoutes
         }));
         group.MapGet("{id:guid}", (Guid id, Store store) => With(store, id, r => Api.Ok(new ReportModels.GetReportByIdResponse(
             r.Id, r.Title, r.MatchId, r.State, r.DueDate, r.AllowLateSubmission, r.Questions,
-            r.Access.Select(g => new ReportModels.AccessResponseItem(g.PersonId, g.Role, g.Access)).ToList(),
-            r.DataShares.Select(s => new ReportModels.DataShareResponseItem(s.Id, s.Recipient)).ToList()))));
+            r.Access.Select(ToAccess).ToList(), r.DataShares.Select(ToShare).ToList()))));
         group.MapGet("matches", (DateTime? fromDate, DateTime? toDate, HttpRequest request, Store store) => Api.Paged(
             store.Seed.Matches.Where(m => (fromDate == null || m.Date.Date >= fromDate) && (toDate == null || m.Date.Date <= toDate))
                 .Select(m => new ReportModels.GetPagedMatchesResponse(m.Id, m.Date, m.HomeTeam, m.AwayTeam, store.TournamentOf(m).Name, store.Reports.Count(r => r.MatchId == m.Id))),
@@ -215,6 +218,10 @@ public static class AdministrationRoutes
 
         AutomationModels.TournamentResponseItem ToItem(Tournament t) => new(t.Id, t.Name, t.LeagueId, t.Season);
 
+        AutomationModels.AccessResponseItem ToAccess(Grant g) => new(g.PersonId, g.Role, g.Access);
+
+        AutomationModels.DataShareResponseItem ToShare(DataShare s) => new(s.Id, s.Recipient);
+
         group.MapPost("create", (CreateAutomationCommand c, Store store) =>
         {
             if (string.IsNullOrWhiteSpace(c.Description))
@@ -297,7 +304,7 @@ public static class AdministrationRoutes
         group.MapDelete("{id:guid}/tournaments/{tournamentId:int}", (Guid id, int tournamentId, Store store) => With(store, id, a =>
             a.Tournaments.Remove(tournamentId) ? Api.Done("Tournament removed.") : Api.Fail("Tournament not found.")));
         MapSharing(group, (store, id) => store.Automations.FirstOrDefault(a => a.Id == id), "Automation not found.",
-            g => new AutomationModels.AccessResponseItem(g.PersonId, g.Role, g.Access), s => new AutomationModels.DataShareResponseItem(s.Id, s.Recipient));
+            ToAccess, ToShare);
         group.MapDelete("{id:guid}", (Guid id, Store store) => With(store, id, a =>
         {
             store.Automations.Remove(a);
@@ -309,8 +316,7 @@ public static class AdministrationRoutes
         group.MapGet("{id:guid}", (Guid id, Store store) => With(store, id, a => Api.Ok(new AutomationModels.GetAutomationByIdResponse(
             a.Id, a.Description, a.TemplateId, a.Version, a.DaysUntilDue, a.LastExecuted,
             store.Seed.Tournaments.Where(t => a.Tournaments.Contains(t.Id)).Select(ToItem).ToList(),
-            a.Access.Select(g => new AutomationModels.AccessResponseItem(g.PersonId, g.Role, g.Access)).ToList(),
-            a.DataShares.Select(s => new AutomationModels.DataShareResponseItem(s.Id, s.Recipient)).ToList()))));
+            a.Access.Select(ToAccess).ToList(), a.DataShares.Select(ToShare).ToList()))));
         group.MapGet("lookup/tournaments", (Store store) => Api.Ok(store.Seed.Tournaments.Select(ToItem).ToList()));
     }
 }
