@@ -53,16 +53,16 @@ public class ClientJobTests
     public async Task J10_ClubcenterDownloadItemsAndTheirOneOffDownload()
     {
         var host = _fixture.Host();
-        var created = (await host.Mediator.Send(new CreateDownloadItemCommand("J10 rules", "Regulations", "Season rules", ["Admin"], "rules.txt", "text/plain", 5,
+        var created = (await host.Mediator.Send(new CreateDownloadItemCommand("J10 rules", "Regulations", "Season rules", ["Reporter"], "rules.txt", "text/plain", 5,
             () => new MemoryStream(Encoding.UTF8.GetBytes("rules"))))).Data;
         Assert.Equal((5L, "rules.txt"), (created.Size, created.Filename));
-        var hidden = await _fixture.Host("reporter-token").Mediator.Send(new GetDownloadItemsQuery());
+        var hidden = await _fixture.Host("reviewer-token").Mediator.Send(new GetDownloadItemsQuery());
         Assert.DoesNotContain(hidden.Data.SelectMany(c => c.Items), i => i.Id == created.Id);
 
-        var changed = await host.Mediator.Send(new ChangeDownloadItemDetailsCommand(created.Id, "J10 rules 2027", "Regulations", null, []));
+        var changed = await host.Mediator.Send(new ChangeDownloadItemDetailsCommand(created.Id, "J10 rules 2027", "Regulations", null, ["Reporter"]));
         Assert.Equal("J10 rules 2027", changed.Data.Title);
         var bytes = Encoding.UTF8.GetBytes("new rules");
-        await host.Mediator.Send(new UpdateDownloadItemFileCommand(created.Id, "rules-2027.txt", "text/plain", bytes.Length, () => new MemoryStream(bytes)));
+        Assert.True((await host.Mediator.Send(new UpdateDownloadItemFileCommand(created.Id, "rules-2027.txt", "text/plain", bytes.Length, () => new MemoryStream(bytes)))).Succeeded);
         var listed = await _fixture.Host("reporter-token").Mediator.Send(new GetDownloadItemsQuery());
         Assert.Equal("rules-2027.txt", listed.Data.Single(c => c.Category == "Regulations").Items.Single(i => i.Id == created.Id).Filename);
 

@@ -89,7 +89,9 @@ public static class ClubcenterRoutes
         });
     }
 
-    private static bool MaySee(User user, DownloadItem item) => item.AccessRoles.Count == 0 || item.AccessRoles.Intersect(user.Roles).Any();
+    // An administrator sees and manages every item; AccessRoles decide who else sees it (none: everyone).
+    private static bool MaySee(User user, DownloadItem item) =>
+        user.Roles.Contains("Admin") || item.AccessRoles.Count == 0 || item.AccessRoles.Intersect(user.Roles).Any();
 
     private static DownloadItemResponse ToResponse(DownloadItem i) =>
         new(i.Id, i.Title, i.Category, i.Description, i.AccessRoles, i.Filename, i.ContentType, i.Content.LongLength);
