@@ -62,7 +62,7 @@ public class AdministrationJobTests
         var mediator = _fixture.Host().Mediator;
         var first = new List<QuestionModel> { new(Guid.NewGuid(), "Weather?") };
         var templateId = (await mediator.Send(new CreateOrEditTemplateCommand(null, "J8 template", "draft", first))).Data;
-        var withoutSnapshot = (await mediator.Send(new CreateOrEditTemplateCommand(null, "J8 unused", null, first))).Data;
+        var withoutSnapshot = (await mediator.Send(new CreateOrEditTemplateCommand(null, "J8 unused+spare", null, first))).Data;
         Assert.Equal(1, (await mediator.Send(new MakeSnapshotCommand(templateId))).Data.Version);
         var second = new List<QuestionModel> { new(Guid.NewGuid(), "Weather and pitch?") };
         Assert.Equal(templateId, (await mediator.Send(new CreateOrEditTemplateCommand(templateId, "J8 template v2", "final", second))).Data);
@@ -71,6 +71,7 @@ public class AdministrationJobTests
         var all = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "J8"));
         var snapshotted = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "J8", WithSnapshotsOnly: true));
         Assert.Equal(2, all.TotalCount);
+        Assert.Equal(withoutSnapshot, Assert.Single((await mediator.Send(new GetPagedTemplatesQuery(1, 10, "unused+spare"))).Data).Id);
         Assert.Equal(templateId, Assert.Single(snapshotted.Data).Id);
         Assert.Equal("J8 template v2", (await mediator.Send(new GetTemplateByIdQuery(templateId))).Data.Name);
         var snapshots = await mediator.Send(new GetSnapshotsForTemplateQuery(templateId, OrderBy: ["Version desc"]));

@@ -8,6 +8,7 @@ using Welvevex.Matchreporting.Application.Features.Clubcenter.Queries;
 using Welvevex.Matchreporting.Application.Features.Matchdata.Queries;
 using ReportingQueries = Welvevex.Matchreporting.Application.Features.Reporting.Queries;
 using Welvevex.Matchreporting.Application.Wrapper;
+using Welvevex.Matchreporting.Client.Infrastructure.Exceptions;
 using Welvevex.Matchreporting.Client.Infrastructure.Handlers;
 using Welvevex.Matchreporting.Client.Infrastructure.Managers;
 using Welvevex.Matchreporting.Client.Infrastructure.Managers.Audit;
@@ -100,6 +101,10 @@ public class ClientJobTests
         Assert.Contains("Fenbury Wanderers - Dunmore City", Encoding.UTF8.GetString(host.Browser.Downloads["overview.txt"]));
         Assert.Contains("Team: Fenbury Wanderers", Encoding.UTF8.GetString(host.Browser.Downloads["home.txt"]));
         Assert.Contains("Team: Dunmore City", Encoding.UTF8.GetString(host.Browser.Downloads["away.txt"]));
+
+        var signedOut = _fixture.Host("expired-token");
+        await Assert.ThrowsAsync<APICallException>(() => signedOut.Get<IDocumentManager>().DownloadMatchoverviewAsStream(302, "refused.txt"));
+        Assert.False(signedOut.Browser.Downloads.ContainsKey("refused.txt"));
     }
 
     [Fact]

@@ -81,7 +81,7 @@ public class RuleTests
         var matches = new GetPagedMatchesQuery(2, 25, " ", ["Date desc", "HomeTeam"]) { LeagueId = "", Season = "2026", Matchday = 0, ToDate = new DateTime(2026, 3, 8, 17, 0, 0) };
         var templates = new GetPagedTemplatesQuery(1, 10);
 
-        Assert.Equal("api/v1/reports/matches?&pageNumber=2&pageSize=25&orderBy=Date desc,HomeTeam&season=2026&matchday=0&toDate=2026-03-08", ReportingEndpoint.GetRoute(matches));
+        Assert.Equal("api/v1/reports/matches?&pageNumber=2&pageSize=25&orderBy=Date%20desc%2CHomeTeam&season=2026&matchday=0&toDate=2026-03-08", ReportingEndpoint.GetRoute(matches));
         Assert.Equal("api/v1/administration/templates?&pageNumber=1&pageSize=10&withSnapshotsOnly=False", AdministrationEndpoint.Templates.GetRoute(templates));
     }
 

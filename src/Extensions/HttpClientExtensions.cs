@@ -48,7 +48,7 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Extensions
             }
         }
 
-        private static void CheckResponse(this HttpResponseMessage response)
+        internal static void CheckResponse(this HttpResponseMessage response)
         {
             if (!response.IsSuccessStatusCode)
             {

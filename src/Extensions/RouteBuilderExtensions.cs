@@ -19,8 +19,8 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Extensions
             if (paramValue is string s ? !string.IsNullOrWhiteSpace(s) : paramValue != null)
             {
                 // Every parameter starts with '&', giving URLs like
-                // "api/x?&pageNumber=1&pageSize=10".
-                @this.Append($"&{paramName}={paramValue}");
+                // "api/x?&pageNumber=1&pageSize=10". Values are URL encoded.
+                @this.Append($"&{paramName}={Uri.EscapeDataString(paramValue.ToString()!)}");
             }
             return @this;
         }
@@ -36,8 +36,7 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Extensions
         {
             if (orderBy != null && orderBy.Any())
             {
-                // {"Date desc","Name"} becomes "orderBy=Date desc,Name"; values are appended as
-                // given, without URL encoding.
+                // {"Date desc","Name"} becomes "orderBy=Date desc,Name" before URL encoding.
                 @this.AppendQueryParam("orderBy", string.Join(',', orderBy));
             }
             return @this;

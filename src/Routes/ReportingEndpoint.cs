@@ -81,12 +81,12 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Routes
         }
 
         /// <summary>
-        /// The filename becomes the last path segment, and the id is sent as the fileId query
-        /// parameter instead.
+        /// The URL encoded filename becomes the last path segment, and the id is sent as the fileId
+        /// query parameter instead.
         /// </summary>
         public static string GetFileRoute(Guid reportId, Guid fileId, string filename)
         {
-            return $"api/v1/reports/{reportId}/files/{filename}?fileId={fileId}";
+            return $"api/v1/reports/{reportId}/files/{Uri.EscapeDataString(filename)}?fileId={fileId}";
         }
     }
 }

@@ -75,7 +75,7 @@ public static class AdministrationRoutes
             return Api.Ok(r.Id);
         }));
         group.MapPost("{id:guid}/close", (Guid id, Store store) => With(store, id, ReportingRoutes.Close));
-        group.MapPost("{id:guid}", (Guid id, Store store) => With(store, id, r =>
+        group.MapPost("{id:guid}", (DeleteReportCommand c, Store store) => With(store, c.ReportId, r =>
         {
             store.Reports.Remove(r);
             return Api.Ok(r.Id);
@@ -187,7 +187,7 @@ public static class AdministrationRoutes
 
         group.MapPost("create", (CreateOrEditTemplateCommand c, Store store) => Save(store, new Template { Name = c.Name }, c));
         group.MapPost("{id:guid}/edit", (Guid id, CreateOrEditTemplateCommand c, Store store) => With(store, id, t => Save(store, t, c)));
-        group.MapPost("{id:guid}/makesnapshot", (Guid id, Store store) => With(store, id, t =>
+        group.MapPost("{id:guid}/makesnapshot", (MakeSnapshotCommand c, Store store) => With(store, c.TemplateId, t =>
         {
             var snapshot = new Snapshot(t.Snapshots.Count + 1, t.Name, DateTime.UtcNow, t.Questions.ToList());
             t.Snapshots.Add(snapshot);

@@ -160,9 +160,8 @@ internal class ReportCommandHandler :
     public async Task<IResult<Guid>> Handle(DeleteReportCommand request, CancellationToken cancellationToken)
     {
         var route = AdministrationEndpoint.Reports.GetRoute(request);
-        // This call passes no command object, so nothing from the request reaches the API except
-        // what GetRoute puts in the route.
-        var response = await _httpClient.PostAsJsonAsync(route, _options, cancellationToken);
+        // Deleting is a POST with the command as the body, like publishing and closing.
+        var response = await _httpClient.PostAsJsonAsync(route, request, _options, cancellationToken);
         return await response.ToResult<Guid>(_options);
     }
 

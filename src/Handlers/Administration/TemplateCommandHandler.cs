@@ -72,9 +72,8 @@ internal class TemplateCommandHandler :
     public async Task<IResult<MakeSnapshotResponse>> Handle(MakeSnapshotCommand request, CancellationToken cancellationToken)
     {
         var route = AdministrationEndpoint.Templates.GetRoute(request);
-        // The command itself is not serialized here, so the route has to identify the template
-        // being snapshotted.
-        var response = await _httpClient.PostAsJsonAsync<JsonSerializerOptions>(route, _options, cancellationToken);
+        // The command is the body, and the route identifies the template being snapshotted too.
+        var response = await _httpClient.PostAsJsonAsync(route, request, _options, cancellationToken);
         return await response.ToResult<MakeSnapshotResponse>(_options);
     }
 

@@ -22,13 +22,13 @@ public class DocumentManager : IDocumentManager
     }
 
     /// <summary>
-    /// The response status is not checked, so an error body would be saved under the given filename
-    /// as if it were the document.
+    /// An unsuccessful response throws an APICallException, so no error body is saved as the document.
     /// </summary>
     public async Task DownloadIndictmentHomeTeamAsStream(int matchId, string filename, CancellationToken cancellationToken = default)
     {
         var requestString = AdministrationEndpoint.Reports.GetWordDocumentIndicmentHomeTeamRoute(matchId);
         var fileResponse = await _httpClient.GetAsync(requestString, cancellationToken);
+        fileResponse.CheckResponse();
         var fileStream = await fileResponse.Content.ReadAsStreamAsync(cancellationToken);
         await DownloadAsStreamAsync(fileStream, filename, cancellationToken);
     }
@@ -40,6 +40,7 @@ public class DocumentManager : IDocumentManager
     {
         var requestString = AdministrationEndpoint.Reports.GetWordDocumentIndicmentAwayTeamRoute(matchId);
         var fileResponse = await _httpClient.GetAsync(requestString, cancellationToken);
+        fileResponse.CheckResponse();
         var fileStream = await fileResponse.Content.ReadAsStreamAsync(cancellationToken);
         await DownloadAsStreamAsync(fileStream, filename, cancellationToken);
     }
@@ -51,6 +52,7 @@ public class DocumentManager : IDocumentManager
     {
         var requestString = AdministrationEndpoint.Reports.GetWordDocumentMatchoverviewRoute(matchId);
         var fileResponse = await _httpClient.GetAsync(requestString, cancellationToken);
+        fileResponse.CheckResponse();
         var fileStream = await fileResponse.Content.ReadAsStreamAsync(cancellationToken);
         await DownloadAsStreamAsync(fileStream, filename, cancellationToken);
     }

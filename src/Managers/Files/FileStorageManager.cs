@@ -65,7 +65,7 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Managers.Files
             using var streamRef = new DotNetStreamReference(stream);
 
             // Give the file a name and download it
-            await _runtime.InvokeVoidAsync("downloadFileFromStream", filename, streamRef);
+            await _runtime.InvokeVoidAsync("downloadFileFromStream", cancellationToken, filename, streamRef);
         }
 
         /// <summary>
