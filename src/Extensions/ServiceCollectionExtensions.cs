@@ -61,7 +61,7 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Extensions
             services.AddScoped<ClientPreferenceManager>();
             services.AddScoped<ViewMatchesComponentPreferenceManager>();
             services.AddScoped<DashboardFilterPreferenceManager>();
-            services.AddMediatR(new System.Reflection.Assembly[] {
+            services.AddMediatR(new Assembly[] {
                 Assembly.GetAssembly(typeof(CreateOrEditTemplateCommand)),
                 Assembly.GetAssembly(typeof(TemplateCommandHandler))
             });

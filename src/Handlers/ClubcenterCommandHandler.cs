@@ -37,10 +37,8 @@ internal class ClubcenterCommandHandler :
 
     public async Task<IResult<IEnumerable<GetDownloadItemCollectionResponse>>> Handle(GetDownloadItemsQuery request, CancellationToken cancellationToken)
     {
-        var getRequest = await _httpClient.GetAsync(ClubcenterEndpoint.GetRoute(request), cancellationToken);
-        var result = await getRequest.ToResult<IEnumerable<GetDownloadItemCollectionResponse>>(_options);
-
-        return result;
+        var httpResponseMessage = await _httpClient.GetAsync(ClubcenterEndpoint.GetRoute(request), cancellationToken);
+        return await httpResponseMessage.ToResult<IEnumerable<GetDownloadItemCollectionResponse>>(_options);
     }
 
     public async Task<IResult<DownloadItemResponse>> Handle(CreateDownloadItemCommand request, CancellationToken cancellationToken)
@@ -71,9 +69,7 @@ internal class ClubcenterCommandHandler :
         multipartContent.Add(fileContent, "\"Content\"", request.Filename);
 
         var httpResponseMessage = await _httpClient.PostAsync(ClubcenterEndpoint.GetRoute(request), multipartContent, cancellationToken);
-        var result = await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
-
-        return result;
+        return await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
     }
 
     public async Task<IResult<DownloadItemResponse>> Handle(UpdateDownloadItemFileCommand request, CancellationToken cancellationToken)
@@ -86,18 +82,14 @@ internal class ClubcenterCommandHandler :
         multipartContent.Add(fileContent, "\"Content\"", request.Filename);
 
         var httpResponseMessage = await _httpClient.PostAsync(ClubcenterEndpoint.GetRoute(request), multipartContent, cancellationToken);
-        var result = await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
-
-        return result;
+        return await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
     }
     public async Task<IResult<DownloadItemResponse>> Handle(ChangeDownloadItemDetailsCommand request, CancellationToken cancellationToken)
     {
         // Unlike create and file update, only details change here, so the command is sent as JSON
         // with the shared serializer options.
         var httpResponseMessage = await _httpClient.PostAsJsonAsync(ClubcenterEndpoint.GetRoute(request), request, _options, cancellationToken);
-        var result = await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
-
-        return result;
+        return await httpResponseMessage.ToResult<DownloadItemResponse>(_options);
     }
 
     public async Task<IResult> Handle(DeleteDownloadItemCommand request, CancellationToken cancellationToken)
@@ -105,8 +97,6 @@ internal class ClubcenterCommandHandler :
         var httpResponseMessage = await _httpClient.DeleteAsync(ClubcenterEndpoint.GetRoute(request), cancellationToken);
         // The non-generic ToResult is used because delete returns no data, only success and
         // messages.
-        var result = await httpResponseMessage.ToResult(_options);
-
-        return result;
+        return await httpResponseMessage.ToResult(_options);
     }
 }

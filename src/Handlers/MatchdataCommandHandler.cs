@@ -33,18 +33,14 @@ internal class MatchdataCommandHandler :
     /// </summary>
     public async Task<PaginatedResult<GetPagedMatchesResponse>> Handle(GetPagedMatchesQuery request, CancellationToken cancellationToken)
     {
-        var getRequest = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
-        var result = await getRequest.ToPaginatedResult<GetPagedMatchesResponse>(_options);
-
-        return result;
+        var response = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
+        return await response.ToPaginatedResult<GetPagedMatchesResponse>(_options);
     }
 
     public async Task<PaginatedResult<GetPagedTournamentsResponse>> Handle(GetPagedTournamentsQuery request, CancellationToken cancellationToken)
     {
-        var getRequest = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
-        var result = await getRequest.ToPaginatedResult<GetPagedTournamentsResponse>(_options);
-
-        return result;
+        var response = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
+        return await response.ToPaginatedResult<GetPagedTournamentsResponse>(_options);
     }
 
     /// <summary>
@@ -53,9 +49,7 @@ internal class MatchdataCommandHandler :
     /// </summary>
     public async Task<IResult<GetMatchByIdResponse>> Handle(GetMatchByIdQuery request, CancellationToken cancellationToken)
     {
-        var getRequest = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
-        var result = await getRequest.ToResult<GetMatchByIdResponse>(_options);
-
-        return result;
+        var response = await _httpClient.GetAsync(MatchdataEndpoint.GetRoute(request), cancellationToken);
+        return await response.ToResult<GetMatchByIdResponse>(_options);
     }
 }

@@ -45,8 +45,8 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Routes
                     => $"api/v1/reports/{e.ReportId}/question/{e.QuestionId}/answer",
                 Application.Features.Reporting.Queries.GetPreviousQuestionAnswersByIdQuery e
                     => $"api/v1/reports/{e.ReportId}/question/{e.QuestionId}/answer/previous",
-                Application.Features.Reporting.Queries.GetLeaguesQuery e
-                    => $"api/v1/reports/leagues",
+                Application.Features.Reporting.Queries.GetLeaguesQuery
+                    => "api/v1/reports/leagues",
                 Application.Features.Reporting.Queries.GetPagedMatchesQuery e
                     => "api/v1/reports/matches"
                         .StartQueryParams()

@@ -76,12 +76,12 @@ namespace Welvevex.Matchreporting.Client.Infrastructure.Managers.Files
         {
             // Get the URI and SAS Token
 
-            var sasUriRequest = await _httpClient.GetAsync(url, cancellationToken);
-            var sasUriRequestResult = await sasUriRequest.ToResult<string>(_serializerOptions);
+            var sasUriResponse = await _httpClient.GetAsync(url, cancellationToken);
+            var sasUriResult = await sasUriResponse.ToResult<string>(_serializerOptions);
 
             // Data is only trusted to be non-null when Succeeded is true, hence the check before
             // building the Uri.
-            return !sasUriRequestResult.Succeeded ? null : new Uri(sasUriRequestResult.Data!);
+            return !sasUriResult.Succeeded ? null : new Uri(sasUriResult.Data!);
         }
 
         /// <summary>
