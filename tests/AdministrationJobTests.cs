@@ -20,11 +20,11 @@ public class AdministrationJobTests
     }
 
     [Fact]
-    public async Task J7_AdminManagesAReport()
+    public async Task AdminManagesAReport()
     {
         var mediator = _fixture.Host().Mediator;
-        var (templateId, version) = await CreateSnapshotAsync("J7 template", "Kick-off on time?");
-        var reportId = (await mediator.Send(new CreateReportFromSnapshotCommand(templateId, version, 201, "J7 report"))).Data;
+        var (templateId, version) = await CreateSnapshotAsync("Floodlights template", "Kick-off on time?");
+        var reportId = (await mediator.Send(new CreateReportFromSnapshotCommand(templateId, version, 201, "Floodlights report"))).Data;
         var form = new List<QuestionModel> { new(Guid.NewGuid(), "Floodlights working?") };
         var due = new DateTime(2027, 3, 13, 0, 0, 0, DateTimeKind.Utc);
 
@@ -46,7 +46,7 @@ public class AdministrationJobTests
         Assert.Equal(form, report.Questions);
         Assert.Equal(["reporter:Answer", "Reviewer:Review"], report.Access.Select(a => $"{a.PersonId ?? a.Role}:{a.Access}"));
         Assert.Equal(share, Assert.Single(report.DataShares));
-        Assert.Contains((await mediator.Send(new GetPagedReportsQuery(1, 50, "J7 report"))).Data, r => r.Id == reportId);
+        Assert.Contains((await mediator.Send(new GetPagedReportsQuery(1, 50, "Floodlights report"))).Data, r => r.Id == reportId);
         var matches = await mediator.Send(new GetPagedMatchesQuery(1, 10) { FromDate = new DateTime(2027, 1, 1) });
         Assert.Equal(201, Assert.Single(matches.Data).Id);
         Assert.True(matches.Data[0].ReportCount >= 1);
@@ -57,23 +57,23 @@ public class AdministrationJobTests
     }
 
     [Fact]
-    public async Task J8_AdminManagesTemplatesAndSnapshots()
+    public async Task AdminManagesTemplatesAndSnapshots()
     {
         var mediator = _fixture.Host().Mediator;
         var first = new List<QuestionModel> { new(Guid.NewGuid(), "Weather?") };
-        var templateId = (await mediator.Send(new CreateOrEditTemplateCommand(null, "J8 template", "draft", first))).Data;
-        var withoutSnapshot = (await mediator.Send(new CreateOrEditTemplateCommand(null, "J8 unused+spare", null, first))).Data;
+        var templateId = (await mediator.Send(new CreateOrEditTemplateCommand(null, "Weather template", "draft", first))).Data;
+        var withoutSnapshot = (await mediator.Send(new CreateOrEditTemplateCommand(null, "Weather unused+spare", null, first))).Data;
         Assert.Equal(1, (await mediator.Send(new MakeSnapshotCommand(templateId))).Data.Version);
         var second = new List<QuestionModel> { new(Guid.NewGuid(), "Weather and pitch?") };
-        Assert.Equal(templateId, (await mediator.Send(new CreateOrEditTemplateCommand(templateId, "J8 template v2", "final", second))).Data);
+        Assert.Equal(templateId, (await mediator.Send(new CreateOrEditTemplateCommand(templateId, "Weather template v2", "final", second))).Data);
         Assert.Equal(2, (await mediator.Send(new MakeSnapshotCommand(templateId))).Data.Version);
 
-        var all = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "J8"));
-        var snapshotted = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "J8", WithSnapshotsOnly: true));
+        var all = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "Weather"));
+        var snapshotted = await mediator.Send(new GetPagedTemplatesQuery(1, 10, "Weather", WithSnapshotsOnly: true));
         Assert.Equal(2, all.TotalCount);
         Assert.Equal(withoutSnapshot, Assert.Single((await mediator.Send(new GetPagedTemplatesQuery(1, 10, "unused+spare"))).Data).Id);
         Assert.Equal(templateId, Assert.Single(snapshotted.Data).Id);
-        Assert.Equal("J8 template v2", (await mediator.Send(new GetTemplateByIdQuery(templateId))).Data.Name);
+        Assert.Equal("Weather template v2", (await mediator.Send(new GetTemplateByIdQuery(templateId))).Data.Name);
         var snapshots = await mediator.Send(new GetSnapshotsForTemplateQuery(templateId, OrderBy: ["Version desc"]));
         Assert.Equal([2, 1], snapshots.Data.Select(s => s.Version));
         Assert.Equal(first, (await mediator.Send(new GetTemplateSnapshotByIdQuery(templateId, 1))).Data.Questions);
@@ -83,12 +83,12 @@ public class AdministrationJobTests
     }
 
     [Fact]
-    public async Task J9_AdminManagesAndExecutesAnAutomation()
+    public async Task AdminManagesAndExecutesAnAutomation()
     {
         var mediator = _fixture.Host().Mediator;
-        var (templateId, version) = await CreateSnapshotAsync("J9 template", "Fans behaviour?");
-        var automationId = (await mediator.Send(new AutomationCommands.CreateAutomationCommand("J9 cup", templateId, version, 3))).Data;
-        Assert.True((await mediator.Send(new AutomationCommands.ChangeDescriptionCommand(automationId, "J9 county cup"))).Succeeded);
+        var (templateId, version) = await CreateSnapshotAsync("Cup template", "Fans behaviour?");
+        var automationId = (await mediator.Send(new AutomationCommands.CreateAutomationCommand("Cup automation", templateId, version, 3))).Data;
+        Assert.True((await mediator.Send(new AutomationCommands.ChangeDescriptionCommand(automationId, "County cup automation"))).Succeeded);
         Assert.True((await mediator.Send(new AutomationCommands.UpdateAutomationOptionsCommand(automationId, templateId, version, 5))).Succeeded);
         Assert.Equal("County Cup 2026", (await mediator.Send(new AutomationCommands.AddTournamentCommand(automationId, 3))).Data.Name);
         await mediator.Send(new AutomationCommands.AddTournamentCommand(automationId, 2));
@@ -102,7 +102,7 @@ public class AdministrationJobTests
 
         Assert.Equal(automationId, (await mediator.Send(new AutomationCommands.ExecuteAutomationCommand(automationId))).Data);
         await mediator.Send(new AutomationCommands.ExecuteAutomationCommand(automationId));
-        var reports = (await mediator.Send(new GetPagedReportsQuery(1, 10, "J9 county cup", ["MatchId"]))).Data;
+        var reports = (await mediator.Send(new GetPagedReportsQuery(1, 10, "County cup automation", ["MatchId"]))).Data;
         Assert.Equal([301, 302], reports.Select(r => r.MatchId));
         Assert.Equal(new DateTime(2026, 4, 16, 14, 0, 0), reports[0].DueDate);
         var report = (await mediator.Send(new GetReportByIdQuery(reports[0].Id))).Data;
@@ -110,11 +110,11 @@ public class AdministrationJobTests
         Assert.Equal("cup-committee", Assert.Single(report.DataShares).Recipient);
 
         var automation = (await mediator.Send(new GetAutomationByIdQuery(automationId))).Data;
-        Assert.Equal(("J9 county cup", 5, 3), (automation.Description, automation.DaysUntilDue, Assert.Single(automation.Tournaments).Id));
+        Assert.Equal(("County cup automation", 5, 3), (automation.Description, automation.DaysUntilDue, Assert.Single(automation.Tournaments).Id));
         Assert.Equal(share, Assert.Single(automation.DataShares));
-        Assert.Equal(1, Assert.Single((await mediator.Send(new GetPagedAutomationQuery(1, 10, "J9"))).Data).TournamentCount);
+        Assert.Equal(1, Assert.Single((await mediator.Send(new GetPagedAutomationQuery(1, 10, "cup automation"))).Data).TournamentCount);
         Assert.True((await mediator.Send(new AutomationCommands.DeleteAutomationCommand(automationId))).Succeeded);
-        Assert.Empty((await mediator.Send(new GetPagedAutomationQuery(1, 10, "J9"))).Data);
+        Assert.Empty((await mediator.Send(new GetPagedAutomationQuery(1, 10, "cup automation"))).Data);
     }
 
     private async Task<(Guid TemplateId, int Version)> CreateSnapshotAsync(string name, string question)

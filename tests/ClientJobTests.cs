@@ -34,7 +34,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public void J1_EveryRequestHasAHandlerAndEveryManagerResolves()
+    public void EveryRequestHasAHandlerAndEveryManagerResolves()
     {
         var services = _fixture.Host().Services;
         var requests = typeof(IResult).Assembly.GetTypes()
@@ -51,17 +51,17 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J10_ClubcenterDownloadItemsAndTheirOneOffDownload()
+    public async Task ClubcenterDownloadItemsAndTheirOneOffDownload()
     {
         var host = _fixture.Host();
-        var created = (await host.Mediator.Send(new CreateDownloadItemCommand("J10 rules", "Regulations", "Season rules", ["Reporter"], "rules.txt", "text/plain", 5,
+        var created = (await host.Mediator.Send(new CreateDownloadItemCommand("Club rules", "Regulations", "Season rules", ["Reporter"], "rules.txt", "text/plain", 5,
             () => new MemoryStream(Encoding.UTF8.GetBytes("rules"))))).Data;
         Assert.Equal((5L, "rules.txt"), (created.Size, created.Filename));
         var hidden = await _fixture.Host("reviewer-token").Mediator.Send(new GetDownloadItemsQuery());
         Assert.DoesNotContain(hidden.Data.SelectMany(c => c.Items), i => i.Id == created.Id);
 
-        var changed = await host.Mediator.Send(new ChangeDownloadItemDetailsCommand(created.Id, "J10 rules 2027", "Regulations", null, ["Reporter"]));
-        Assert.Equal("J10 rules 2027", changed.Data.Title);
+        var changed = await host.Mediator.Send(new ChangeDownloadItemDetailsCommand(created.Id, "Club rules 2027", "Regulations", null, ["Reporter"]));
+        Assert.Equal("Club rules 2027", changed.Data.Title);
         var bytes = Encoding.UTF8.GetBytes("new rules");
         Assert.True((await host.Mediator.Send(new UpdateDownloadItemFileCommand(created.Id, "rules-2027.txt", "text/plain", bytes.Length, () => new MemoryStream(bytes)))).Succeeded);
         var listed = await _fixture.Host("reporter-token").Mediator.Send(new GetDownloadItemsQuery());
@@ -75,7 +75,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J11_MatchdataPagesMatchesReadsOneAndPagesTournaments()
+    public async Task MatchdataPagesMatchesReadsOneAndPagesTournaments()
     {
         var mediator = _fixture.Host("reporter-token").Mediator;
 
@@ -89,7 +89,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J12_DownloadsTheMatchOverviewAndBothIndictments()
+    public async Task DownloadsTheMatchOverviewAndBothIndictments()
     {
         var host = _fixture.Host();
         var documents = host.Get<IDocumentManager>();
@@ -108,10 +108,10 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J13_UserClaimsAndPermissionsOnAReport()
+    public async Task UserClaimsAndPermissionsOnAReport()
     {
         var admin = _fixture.Host();
-        var (reportId, _) = await admin.CreatePublishedReportAsync("J13 report", 101, "Anything?");
+        var (reportId, _) = await admin.CreatePublishedReportAsync("Permissions report", 101, "Anything?");
         await admin.Mediator.Send(new ReportCommands.GiveAccessToRoleCommand(reportId, "Reporter", ReportAccess.Answer));
         await admin.Mediator.Send(new ReportCommands.GiveAccessToPersonCommand(reportId, "reporter", ReportAccess.Read));
         var users = _fixture.Host("reporter-token").Get<IUserManager>();
@@ -123,7 +123,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J14_AFailedResultReachesTheSnackbarAndTheCaller()
+    public async Task AFailedResultReachesTheSnackbarAndTheCaller()
     {
         var host = _fixture.Host();
 
@@ -134,7 +134,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J15_ClientAndMatchesPreferencesAreKept()
+    public async Task ClientAndMatchesPreferencesAreKept()
     {
         var host = _fixture.Host();
         var client = host.Get<ClientPreferenceManager>();
@@ -151,7 +151,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J15_TheLeagueFilterAndTheDateRangeClearEachOther()
+    public async Task TheLeagueFilterAndTheDateRangeClearEachOther()
     {
         var filter = _fixture.Host().Get<DashboardFilterPreferenceManager>();
 
@@ -165,7 +165,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J16_CopiesTextToTheClipboardWithAConfirmation()
+    public async Task CopiesTextToTheClipboardWithAConfirmation()
     {
         var host = _fixture.Host();
 
@@ -176,7 +176,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public void J17_PageHistoryGoesBackAndPeeks()
+    public void PageHistoryGoesBackAndPeeks()
     {
         var host = _fixture.Host();
         var history = host.Get<PageHistoryManager>();
@@ -196,7 +196,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J18_TheUsersAuditTrailAndItsExport()
+    public async Task TheUsersAuditTrailAndItsExport()
     {
         var host = _fixture.Host("reviewer-token");
         await host.Mediator.Send(new GetMatchByIdQuery(104));
@@ -209,7 +209,7 @@ public class ClientJobTests
     }
 
     [Fact]
-    public async Task J19_RequestsCarryTheBearerCredentialOnlyWhileRegistered()
+    public async Task RequestsCarryTheBearerCredentialOnlyWhileRegistered()
     {
         var host = _fixture.Host();
         await host.Get<ClientPreferenceManager>().ChangeLanguageAsync("nl-NL");

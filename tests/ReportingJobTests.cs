@@ -20,12 +20,12 @@ public class ReportingJobTests
     }
 
     [Fact]
-    public async Task J2_ReporterBrowsesReportsMatchesAndLeagues()
+    public async Task ReporterBrowsesReportsMatchesAndLeagues()
     {
-        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("J2 derby report", 102, "Pitch condition?");
+        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("Derby report", 102, "Pitch condition?");
         var mediator = _fixture.Host("reporter-token").Mediator;
 
-        var reports = await mediator.Send(new GetPagedReportsQuery(1, 10, "J2 derby"));
+        var reports = await mediator.Send(new GetPagedReportsQuery(1, 10, "Derby"));
         Assert.Equal(reportId, Assert.Single(reports.Data).Id);
 
         var matches = await mediator.Send(new GetPagedMatchesQuery(1, 10, OrderBy: ["Date desc"]) { LeagueId = "PL", Season = "2026", Matchday = 1 });
@@ -45,9 +45,9 @@ public class ReportingJobTests
     }
 
     [Fact]
-    public async Task J3_ReporterAddsEditsReadsAndDeletesAnAnswer()
+    public async Task ReporterAddsEditsReadsAndDeletesAnAnswer()
     {
-        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("J3 report", 101, "Attendance?");
+        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("Attendance report", 101, "Attendance?");
         var mediator = _fixture.Host("reporter-token").Mediator;
         var questionId = questions[0].Id;
 
@@ -63,9 +63,9 @@ public class ReportingJobTests
     }
 
     [Fact]
-    public async Task J4_ReporterUploadsAFileThroughTheSignedLinkAndDownloadsIt()
+    public async Task ReporterUploadsAFileThroughTheSignedLinkAndDownloadsIt()
     {
-        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("J4 report", 101, "Photo of the stands");
+        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("Stands photo report", 101, "Photo of the stands");
         var host = _fixture.Host("reporter-token");
         var content = System.Text.Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("stands ", 400)));
         var file = new BrowserFileStandIn("stands.txt", "text/plain", content);
@@ -90,9 +90,9 @@ public class ReportingJobTests
     }
 
     [Fact]
-    public async Task J5_ReporterSubmitsUnsubmitsAndClosesAReport()
+    public async Task ReporterSubmitsUnsubmitsAndClosesAReport()
     {
-        var (reportId, _) = await _fixture.Host().CreatePublishedReportAsync("J5 report", 103, "Referee?");
+        var (reportId, _) = await _fixture.Host().CreatePublishedReportAsync("Referee report", 103, "Referee?");
         var mediator = _fixture.Host("reporter-token").Mediator;
 
         Assert.Equal(reportId, (await mediator.Send(new SubmitReportCommand(reportId))).Data);
@@ -104,9 +104,9 @@ public class ReportingJobTests
     }
 
     [Fact]
-    public async Task J6_ReviewerReviewsAnAnswerAndReadsTheReview()
+    public async Task ReviewerReviewsAnAnswerAndReadsTheReview()
     {
-        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("J6 report", 104, "Injuries?");
+        var (reportId, questions) = await _fixture.Host().CreatePublishedReportAsync("Injuries report", 104, "Injuries?");
         var answer = await _fixture.Host("reporter-token").Mediator.Send(new AddOrEditAnswerCommand(reportId, questions[0].Id, null, "None"));
         var mediator = _fixture.Host("reviewer-token").Mediator;
 
